@@ -120,7 +120,7 @@ namespace SqlServer
 						Execute(text, parameters, writer);
 					}
 					byte[] data = answer.ToArray();
-					for (int offset = 0; offset < data.Length || offset == 0; offset += 4088)
+					for (int offset = 0; offset < data.Length; offset += 4088)
 					{
 						int length = Math.Min(4088, data.Length - offset);
 						byte last = (byte)(offset + length == data.Length ? 0x01 : 0x00);
