@@ -177,6 +177,10 @@ namespace ExtendedDataTableLibrary
 			if (HttpContext.Current == null)
 			{
 				PrintDocument pd = PrintProperties.PrintDocument;
+				lastRowPrinted = -1;
+				columnWidths.Clear();
+				rowheights.Clear();
+				pd.PrintPage -= new PrintPageEventHandler(p_PrintPage);
 				pd.PrintPage += new PrintPageEventHandler(p_PrintPage);
 				try
 				{

@@ -108,6 +108,14 @@ namespace ExtendedDataTableLibrary.Tests
 			Assert.Equal(2, pages.Length);
 			Assert.True(Shows((Bitmap)pages[0].Image, Color.FromArgb(0x07, 0x5b, 0x98)));
 			Assert.True(Shows((Bitmap)pages[0].Image, Color.Red));
+
+			table.ImportDataTable(People(160));
+			controller = new PreviewPrintController();
+			table.PrintProperties.PrintDocument.PrintController = controller;
+			table.Print();
+			pages = controller.GetPreviewPageInfo();
+			Assert.Equal(3, pages.Length);
+			Assert.True(Shows((Bitmap)pages[0].Image, Color.Red));
 		}
 
 		[Fact]
