@@ -92,10 +92,8 @@ namespace ExtendedDataTableLibrary
 				html.Append("<tr style=\"");
 				html.Append(StyleProperties.HeaderStyle.Value);
 				html.Append("\">");
-				DataColumn dc;
-				foreach (Object o in this.Columns)
+				foreach (DataColumn dc in this.Columns)
 				{
-					dc = (DataColumn)o;
 					if (FormatProperties.ColumnNames.Keys.Count == 0 || FormatProperties.ColumnNames.ContainsKey(dc.ColumnName))
 					{
 						html.Append("<td align=center>");
@@ -133,9 +131,8 @@ namespace ExtendedDataTableLibrary
 							}
 						}
 						html.Append("\">");
-						foreach (Object o in this.Columns)
+						foreach (DataColumn dc in this.Columns)
 						{
-							dc = (DataColumn)o;
 							if (FormatProperties.ColumnNames.Keys.Count == 0 || FormatProperties.ColumnNames.ContainsKey(dc.ColumnName))
 							{
 								html.Append("<td");
@@ -256,9 +253,8 @@ namespace ExtendedDataTableLibrary
 			if (columnWidths.Count == 0)
 			{
 				int tableWidth = 0;
-				foreach (Object o in this.Columns)
+				foreach (DataColumn dc in this.Columns)
 				{
-					DataColumn dc = (DataColumn)o;
 					string columnheading = "";
 					if (FormatProperties.ColumnNames[dc.ColumnName] == null)
 					{
@@ -269,9 +265,8 @@ namespace ExtendedDataTableLibrary
 						columnheading = FormatProperties.ColumnNames[dc.ColumnName].ToString();
 					}
 					int cWidth = Convert.ToInt32(e.Graphics.MeasureString(columnheading, PrintProperties.Font).Width);
-					foreach (Object v in this.Rows)
+					foreach (DataRow dr in this.Rows)
 					{
-						DataRow dr = (DataRow)v;
 						int textWidth = Convert.ToInt32(e.Graphics.MeasureString(dr[dc].ToString(), PrintProperties.Font).Width);
 						if (textWidth > cWidth)
 						{
@@ -298,13 +293,11 @@ namespace ExtendedDataTableLibrary
 
 			if (rowheights.Count == 0)
 			{
-				foreach (Object o in this.Rows)
+				foreach (DataRow dr in this.Rows)
 				{
-					DataRow dr = (DataRow)o;
 					int rHeight = 0;
-					foreach (Object v in this.Columns)
+					foreach (DataColumn dc in this.Columns)
 					{
-						DataColumn dc = (DataColumn)v;
 						int textHeight = Convert.ToInt32(e.Graphics.MeasureString(dr[dc].ToString(), PrintProperties.Font, Convert.ToInt32(columnWidths[dc.ColumnName])).Height);
 						if (textHeight > rHeight)
 						{
@@ -315,9 +308,8 @@ namespace ExtendedDataTableLibrary
 				}
 
 				int cHeight = 0;
-				foreach (Object o in this.Columns)
+				foreach (DataColumn dc in this.Columns)
 				{
-					DataColumn dc = (DataColumn)o;
 					string columnheading = "";
 					if (FormatProperties.ColumnNames[dc.ColumnName] == null)
 					{
@@ -336,9 +328,8 @@ namespace ExtendedDataTableLibrary
 				rowheights.Add(-1, cHeight);
 			}
 
-			foreach (Object o in this.Columns)
+			foreach (DataColumn dc in this.Columns)
 			{
-				DataColumn dc = (DataColumn)o;
 				int x = 10;
 				for (int i = this.Columns.IndexOf(dc) - 1; i >= 0; i--)
 				{
@@ -380,14 +371,12 @@ namespace ExtendedDataTableLibrary
 				e.Graphics.DrawString(columnheading, PrintProperties.Font, new SolidBrush(GetColor(ccolor)), recttext);
 			}
 
-			foreach (Object o in this.Rows)
+			foreach (DataRow dr in this.Rows)
 			{
-				DataRow dr = (DataRow)o;
 				if (Rows.IndexOf(dr) > lastRowPrinted)
 				{
-					foreach (Object v in this.Columns)
+					foreach (DataColumn dc in this.Columns)
 					{
-						DataColumn dc = (DataColumn)v;
 						int x = 10;
 						for (int i = this.Columns.IndexOf(dc) - 1; i >= 0; i--)
 						{
@@ -492,9 +481,9 @@ namespace ExtendedDataTableLibrary
 		public void ToWord(string fileName)
 		{
 			Word.Application application = new Word.Application();
-			System.Globalization.CultureInfo ci = Thread.CurrentThread.CurrentCulture;
+			CultureInfo ci = Thread.CurrentThread.CurrentCulture;
 			object obj = Missing.Value;
-			object file = (object)fileName;
+			object file = fileName;
 			object missing = false;
 			try
 			{
@@ -538,7 +527,7 @@ namespace ExtendedDataTableLibrary
 		public void ToExcel(string fileName)
 		{
 			Excel.Application excelApplication = new Excel.Application();
-			System.Globalization.CultureInfo ci = Thread.CurrentThread.CurrentCulture;
+			CultureInfo ci = Thread.CurrentThread.CurrentCulture;
 			try
 			{
 				Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
