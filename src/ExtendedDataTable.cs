@@ -20,7 +20,7 @@ namespace ExtendedDataTableLibrary
 	{
 		private int lastRowPrinted = -1;
 		private Hashtable columnWidths = new Hashtable();
-		private Hashtable rowheights = new Hashtable();
+		private Hashtable rowHeights = new Hashtable();
 		private StyleProperties _StyleProperties = new StyleProperties();
 		private FormatProperties _FormatProperties = new FormatProperties();
 		private PrintProperties _PrintProperties = new PrintProperties();
@@ -176,9 +176,9 @@ namespace ExtendedDataTableLibrary
 				PrintDocument pd = PrintProperties.PrintDocument;
 				lastRowPrinted = -1;
 				columnWidths.Clear();
-				rowheights.Clear();
-				pd.PrintPage -= new PrintPageEventHandler(p_PrintPage);
-				pd.PrintPage += new PrintPageEventHandler(p_PrintPage);
+				rowHeights.Clear();
+				pd.PrintPage -= new PrintPageEventHandler(pd_PrintPage);
+				pd.PrintPage += new PrintPageEventHandler(pd_PrintPage);
 				try
 				{
 					pd.Print();
@@ -247,7 +247,7 @@ namespace ExtendedDataTableLibrary
 			return i;
 		}
 
-		private void p_PrintPage(object sender, PrintPageEventArgs e)
+		private void pd_PrintPage(object sender, PrintPageEventArgs e)
 		{
 			int bottomMargin = e.PageBounds.Height - 20;
 			if (columnWidths.Count == 0)
@@ -291,7 +291,7 @@ namespace ExtendedDataTableLibrary
 				}
 			}
 
-			if (rowheights.Count == 0)
+			if (rowHeights.Count == 0)
 			{
 				foreach (DataRow dr in this.Rows)
 				{
@@ -304,7 +304,7 @@ namespace ExtendedDataTableLibrary
 							rHeight = textHeight;
 						}
 					}
-					rowheights.Add(Rows.IndexOf(dr), rHeight);
+					rowHeights.Add(Rows.IndexOf(dr), rHeight);
 				}
 
 				int cHeight = 0;
@@ -325,7 +325,7 @@ namespace ExtendedDataTableLibrary
 						cHeight = textHeight;
 					}
 				}
-				rowheights.Add(-1, cHeight);
+				rowHeights.Add(-1, cHeight);
 			}
 
 			foreach (DataColumn dc in this.Columns)
@@ -340,7 +340,7 @@ namespace ExtendedDataTableLibrary
 
 				int width = Convert.ToInt32(columnWidths[dc.ColumnName]);
 
-				int height = Convert.ToInt32(rowheights[-1]);
+				int height = Convert.ToInt32(rowHeights[-1]);
 
 				Rectangle rect = new Rectangle(x, y, width, height);
 				Rectangle recttext = new Rectangle(x + 1, y + 1, width - 2, height - 2);
@@ -383,15 +383,15 @@ namespace ExtendedDataTableLibrary
 							x = x + Convert.ToInt32(columnWidths[this.Columns[i].ColumnName]);
 						}
 
-						int y = 10 + Convert.ToInt32(rowheights[-1]);
+						int y = 10 + Convert.ToInt32(rowHeights[-1]);
 						for (int i = Rows.IndexOf(dr) - 1; i > lastRowPrinted; i--)
 						{
-							y = y + Convert.ToInt32(rowheights[i]);
+							y = y + Convert.ToInt32(rowHeights[i]);
 						}
 
 						int width = Convert.ToInt32(columnWidths[dc.ColumnName]);
 
-						int height = Convert.ToInt32(rowheights[Rows.IndexOf(dr)]);
+						int height = Convert.ToInt32(rowHeights[Rows.IndexOf(dr)]);
 
 						if (height + y > bottomMargin)
 						{
