@@ -482,14 +482,14 @@ namespace ExtendedDataTableLibrary
 		{
 			Word.Application application = new Word.Application();
 			CultureInfo ci = Thread.CurrentThread.CurrentCulture;
-			object obj = Missing.Value;
+			object missing = Missing.Value;
 			object file = fileName;
-			object missing = false;
+			object falseValue = false;
 			try
 			{
 				Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
 				application.Visible = false;
-				Word.Document document = application.Documents.Add(ref obj, ref missing, ref obj, ref missing);
+				Word.Document document = application.Documents.Add(ref missing, ref falseValue, ref missing, ref falseValue);
 				Word.Range rng = document.Range(0, 0);
 				object AutoFitBehavior = Word.WdAutoFitBehavior.wdAutoFitContent;
 				object DefaultTableBehavior = Word.WdDefaultTableBehavior.wdWord9TableBehavior;
@@ -512,13 +512,13 @@ namespace ExtendedDataTableLibrary
 						table.Cell(j + 2, k + 1).Range.Text = this.Rows[j][k].ToString();
 					}
 				}
-				document.SaveAs(ref file, ref obj, ref obj, ref obj, ref obj, ref obj, ref obj, ref obj, ref obj, ref obj, ref obj, ref obj, ref obj, ref obj, ref obj, ref obj);
-				application.Quit(ref missing, ref obj, ref obj);
+				document.SaveAs(ref file, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing);
+				application.Quit(ref falseValue, ref missing, ref missing);
 				Thread.CurrentThread.CurrentCulture = ci;
 			}
 			catch (Exception e)
 			{
-				application.Quit(ref missing, ref obj, ref obj);
+				application.Quit(ref falseValue, ref missing, ref missing);
 				Thread.CurrentThread.CurrentCulture = ci;
 				throw new Exception("Exception Occured While Generating Word Document", e);
 			}
